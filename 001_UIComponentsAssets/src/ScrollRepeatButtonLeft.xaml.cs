@@ -1,0 +1,12 @@
+/*
+ * Code-behind for a UserControl whose constructor loads its paired XAML markup.
+ */
+using System.Windows.Controls;
+
+namespace UIComponents.Assets
+{
+    public partial class ScrollRepeatButtonLeft : UserControl
+    {
+        public ScrollRepeatButtonLeft() => InitializeComponent();
+    }
+}

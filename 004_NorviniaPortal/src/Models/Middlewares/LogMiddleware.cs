@@ -1,0 +1,43 @@
+/*
+ * Two Redux middlewares for logging: one logs every action's type name before passing it on, and
+ * the other shuts logging down when the main window closes.
+ */
+using NorviniaPortal.Actions;
+using NorviniaPortal.Models.States;
+using NLog;
+using Redux;
+using System;
+
+namespace NorviniaPortal.Models.Middlewares;
+
+public class LogMiddleware
+{
+    private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
+    public static Func<Dispatcher, Dispatcher> BeforeMiddlewareLogMiddleware(IStore<State> store)
+    {
+        return next => action =>
+        {
+            Logger.Info(action.GetType().Name);
+
+            return next(action);
+        };
+    }
+
+    public static Func<Dispatcher, Dispatcher> AfterMiddlewareLogMiddleware(IStore<State> store)
+    {
+        return next => action =>
+        {
+            if (action is MainWindowClosingAction)
+            {
+                Logger.Info(action.GetType().Name);
+                // Shutdown happens before the closing action is forwarded, so log calls made while
+                // later middleware and reducers handle it are not written.
+                LoggerManager.FinalizeLogger();
+                return next(action);
+            }
+
+            return next(action);
+        };
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Code-behind that only loads this user control's markup.
+ */
+using System.Windows.Controls;
+
+namespace NorviniaPortal.Views
+{
+    public partial class MenuBar : UserControl
+    {
+        public MenuBar()
+        {
+            InitializeComponent();
+        }
+    }
+}
