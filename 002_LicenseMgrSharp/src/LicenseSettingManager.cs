@@ -524,6 +524,20 @@ namespace LicenseMgrSharp
         }
 
         /// <summary>
+        /// The status JSON that the licence runtime writes for the licence it recognises; a missing
+        /// file yields the empty status, like GetProcessedSystemStatus.
+        /// </summary>
+        public static SystemLicenseStatus GetCurrentSystemStatus()
+        {
+            var srcFilePath = Path.Combine(_rootFolderPath, "cache", "system_license_json");
+            if (!File.Exists(srcFilePath))
+            {
+                return LicenseStatusHelper.CreateEmptySystemStatus();
+            }
+            return LicenseStatusJsonParser.GetSystemLicenseStatus(File.ReadAllText(srcFilePath));
+        }
+
+        /// <summary>
         /// ライセンスのキューフォルダへのコピー
         /// </summary>
         /// <param name="paths"></param>

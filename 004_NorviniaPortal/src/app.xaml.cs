@@ -4,7 +4,8 @@
  * to take a named mutex without waiting. The first instance keeps the mutex and sets the execution
  * state. A later instance instead finds the earlier process, restores and raises its window, and
  * shuts itself down. The mutex field is shared with the exit handler, which cleans up only while
- * this instance still holds it.
+ * this instance still holds it. RegisterTypes starts the logger and registers the services, the
+ * dialogs and the one store with its middlewares.
  */
 using System;
 using System.Diagnostics;
@@ -22,6 +23,10 @@ using NorviniaPortal.Models.States;
 using NorviniaPortal.ViewModels;
 using System.Reactive.Disposables;
 using System.Windows.Threading;
+using NorviniaPortal.Interactions;
+using NorviniaPortal.Models.Middlewares;
+using NorviniaPortal.Models.Reducers;
+using Prism.Services.Dialogs;
 
 namespace NorviniaPortal
 {
@@ -68,6 +73,34 @@ namespace NorviniaPortal
         protected override Window CreateShell()
         {
             return Container.Resolve<MainWindow>();
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            LoggerManager.InitializeLogger();
+
+            containerRegistry.RegisterSingleton<ICommonFileDialogService, CommonFileDialogService>();
+            containerRegistry.RegisterInstance<IFileIO>(FileIO.Instance);
+            containerRegistry.RegisterInstance<IExternalProcessRunner>(ExternalProcessRunner.Instance);
+            containerRegistry.RegisterSingleton<ILicenseManager, LicenseManager>();
+            containerRegistry.RegisterSingleton<INorviniaCoreManager, NorviniaCoreManager>();
+            containerRegistry.RegisterSingleton<IComPortManager, ComPortManager>();
+            containerRegistry.RegisterSingleton<INetworkAdapterManager, NetworkAdapterManager>();
+
+            containerRegistry.RegisterDialog<TrialDialog, TrialDialogViewModel>("TrialDialog");
+            containerRegistry.RegisterDialog<VersionDialog, VersionDialogViewModel>("VersionDialog");
+
+            // The store is first resolved by the main window's view model on the UI thread, where
+            // NorviniaCoreMiddleware captures the SynchronizationContext it posts status updates to.
+            containerRegistry.RegisterSingleton<IStore<State>>(container => new Store<State>(Reducer.ReduceState, new State(),
+                LogMiddleware.BeforeMiddlewareLogMiddleware,
+                new FileMiddleware(containerRegistry, container.Resolve<IFileIO>(), container.Resolve<IDialogService>()).FileIOMiddleware,
+                new LicenseMiddleware(container.Resolve<ILicenseManager>()).LicenseManageMiddleware,
+                new NorviniaCoreMiddleware(container.Resolve<INorviniaCoreManager>()).NorviniaCoreManageMiddleware,
+                new ComPortMiddleware(container.Resolve<IComPortManager>()).ComPortManagerMiddleware,
+                new NetworkAdapterMiddleware(container.Resolve<INetworkAdapterManager>()).NetworkAdapterManagerMiddleware,
+                new ExternalProcessMiddleware(container.Resolve<IExternalProcessRunner>()).ExternalProcessRunnerMiddleware,
+                LogMiddleware.AfterMiddlewareLogMiddleware));
         }
 
         /// <summary>

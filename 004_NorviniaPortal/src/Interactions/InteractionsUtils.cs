@@ -1,16 +1,27 @@
 /*
  * Validates pasted text for numeric text boxes. The paste is applied by hand: the selection is
  * replaced by the clipboard text, the result is checked against an integer or decimal pattern and
- * then parsed, cut to MaxLength, written back, and the caret moved after the pasted part.
+ * then parsed, cut to MaxLength, written back, and the caret moved after the pasted part. It also
+ * tells which Ctrl shortcuts the numeric behaviours let through.
  */
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace NorviniaPortal.Interactions;
 
 public class InteractionsUtils
 {
+    /// <summary>
+    /// True for Ctrl alone with an editing shortcut (select all, copy, cut, paste, undo), so that
+    /// the numeric behaviours let it through and a paste still reaches their pasting handler.
+    /// </summary>
+    public static bool IsAllowedCtrlPlusKey(ModifierKeys modifiers, Key key)
+    {
+        return modifiers == ModifierKeys.Control && key is Key.A or Key.C or Key.X or Key.V or Key.Z;
+    }
+
     public static void OnNumericDecimalPasting(TextBox textBox, DataObjectPastingEventArgs e, bool isInteger, bool allowNegative)
     {
         // When the clipboard holds no text, the paste is left to proceed normally.

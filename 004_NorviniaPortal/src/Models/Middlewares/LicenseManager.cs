@@ -151,8 +151,8 @@ public class LicenseManager : ILicenseManager
     }
 
     /// <summary>
-    /// CheckUsed is folded into Success, so callers never see it as a separate result; any value
-    /// not listed falls out of the switch to UnknownError.
+    /// ExtensionSuccess is folded into Success, so callers never see it as a separate result; any
+    /// value not listed falls out of the switch to UnknownError.
     /// </summary>
     private CheckResultType ConvertCheckResult(LicenseMgrSharp.CheckResultType checkResultType)
     {
@@ -160,7 +160,7 @@ public class LicenseManager : ILicenseManager
         {
             case LicenseMgrSharp.CheckResultType.Success:
                 return CheckResultType.Success;
-            case LicenseMgrSharp.CheckResultType.CheckUsed:
+            case LicenseMgrSharp.CheckResultType.ExtensionSuccess:
                 return CheckResultType.Success;
             case LicenseMgrSharp.CheckResultType.UpgradeSuccess:
                 return CheckResultType.UpgradeSuccess;
@@ -211,7 +211,7 @@ public class LicenseManager : ILicenseManager
                 return LicenseStatusType.Valid;
             case LicenseMgrSharp.LicenseStatusType.Invalid:
                 return LicenseStatusType.Invalid;
-            case LicenseMgrSharp.LicenseStatusType.ExpiringSoon:
+            case LicenseMgrSharp.LicenseStatusType.ExpiredSoon:
                 return LicenseStatusType.ExpiringSoon;
             case LicenseMgrSharp.LicenseStatusType.NotRegistered:
                 return LicenseStatusType.NotRegistered;

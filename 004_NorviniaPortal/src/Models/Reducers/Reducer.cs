@@ -44,15 +44,15 @@ namespace NorviniaPortal.Models.Reducers
         }
 
         /// <summary>
-        /// A status update maps a running process to Idle and a stopped one to NotInit. Start and
-        /// stop triggers set the in-between Booting and Stopping values, which hold until the next
-        /// status update arrives.
+        /// A status update maps a running process to Operational and a stopped one to Stopped.
+        /// Start and stop triggers set the in-between Booting and Stopping values, which hold until
+        /// the next status update arrives.
         /// </summary>
         private static CoreStatus ReduceCoreStatus(CoreStatus currentState, IAction action)
         {
             return action switch
             {
-                UpdatedCoreProcessStatusAction updatedCoreProcessStatusAction => updatedCoreProcessStatusAction.IsRunning ? CoreStatus.Idle : CoreStatus.NotInit,
+                UpdatedCoreProcessStatusAction updatedCoreProcessStatusAction => updatedCoreProcessStatusAction.IsRunning ? CoreStatus.Operational : CoreStatus.Stopped,
                 StartCoreTriggeredAction => CoreStatus.Booting,
                 StopCoreTriggeredAction => CoreStatus.Stopping,
                 _ => currentState

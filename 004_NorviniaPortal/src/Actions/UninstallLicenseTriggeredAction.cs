@@ -1,0 +1,10 @@
+/*
+ * Asks for every licence to be removed.
+ */
+using Redux;
+
+namespace NorviniaPortal.Actions;
+
+public class UninstallLicenseTriggeredAction : IAction
+{
+}

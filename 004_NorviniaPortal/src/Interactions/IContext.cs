@@ -1,0 +1,8 @@
+/*
+ * The context that an interaction request carries.
+ */
+namespace NorviniaPortal.Interactions;
+
+public interface IContext
+{
+}
