@@ -53,7 +53,9 @@ namespace Microsoft.Xaml.Behaviors
         {
             base.OnAttached();
             _eventInfo = AssociatedElement!.GetType().GetEvent(EventName)!;
-            _handler = Delegate.CreateDelegate(_eventInfo.EventHandlerType!, this, nameof(OnEvent));
+            // Bound through the MethodInfo, which lets OnEvent take any event's arguments as EventArgs.
+            _handler = Delegate.CreateDelegate(_eventInfo.EventHandlerType!, this,
+                typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance)!);
             _eventInfo.AddEventHandler(AssociatedElement, _handler);
         }
 
