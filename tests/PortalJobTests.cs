@@ -102,7 +102,7 @@ public class PortalJobTests
 public class PortalLicenceJobTests
 {
     [Fact]
-    public void LicenceLoad_AtWindowLoad_GivesNotRegisteredWithoutARecognisedLicence()
+    public void LicenceLoad_AtWindowLoadAndOnRequest_ReportsTheRecognisedLicenceInThePortalsTerms()
     {
         var store = new Store<State>(Reducer.ReduceState, new State { LicenseStatusType = LicenseStatusType.Valid, FeatureType = FeatureType.Full },
             new LicenseMiddleware(new LicenseManager()).LicenseManageMiddleware);
@@ -111,6 +111,22 @@ public class PortalLicenceJobTests
 
         var state = TestSupport.WaitFor(store, s => s.LicenseStatusType != LicenseStatusType.Valid);
         Assert.Equal((LicenseStatusType.NotRegistered, FeatureType.None), (state.LicenseStatusType, state.FeatureType));
+
+        // A status that the test writes in the runtime's place comes through in the portal's terms.
+        var root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnevel", "MultiCameraOrchestrationCore", "addon");
+        var endDate = DateTime.Today.AddDays(6).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+        File.WriteAllText(Path.Combine(root, "cache", "system_license_json"), $$"""{"id":"1","type":"trial","startDate":"2026/01/01","endDate":"{{endDate}}"}""");
+        try
+        {
+            store.Dispatch(new LoadLicenseTriggeredAction());
+            state = TestSupport.WaitFor(store, s => s.LicenseStatusType != LicenseStatusType.NotRegistered);
+            Assert.Equal((LicenseStatusType.ExpiringSoon, FeatureType.Lite, LicenseModelType.Trial), (state.LicenseStatusType, state.FeatureType, state.LicenseModelType));
+        }
+        finally
+        {
+            File.Delete(Path.Combine(root, "cache", "system_license_json"));
+            File.Delete(Path.Combine(root, "storage", "processed", "system_license_json"));
+        }
     }
 
     [Fact]
