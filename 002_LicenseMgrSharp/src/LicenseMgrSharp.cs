@@ -1,10 +1,11 @@
 /*
  * The licence library's entry, called by the portal's LicenseManager. Initialize lays out the
- * root folder; LoadLicenseAsync merges the processed status, the licence that the runtime
- * recognises and the queued days into the status it caches and returns. InstallLicenses checks new
- * licence files against that status and the known EIDs, and writes only on Success (the files
- * replace the current licence) or ExtensionSuccess (the files wait in the queue and extend the end
- * date). The helpers' IOExceptions pass on to the caller.
+ * root folder; LoadLicenseAsync first installs the queued licence with the most days when the
+ * runtime recognises none but a processed status is left over, then merges the processed status,
+ * the licence that the runtime recognises and the queued days into the status it caches and
+ * returns. InstallLicenses checks new licence files against that status and the known EIDs, and
+ * writes only on Success (the files replace the current licence) or ExtensionSuccess (the files
+ * wait in the queue and extend the end date). The helpers' IOExceptions pass on to the caller.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +26,13 @@ namespace LicenseMgrSharp
         {
             return Task.Run(() =>
             {
+                // The recognised licence has lapsed: a queued extension takes its place.
+                if (LicenseSettingManager.GetCurrentSystemStatus().FeatureType == FeatureType.None
+                    && LicenseSettingManager.GetProcessedSystemStatus().FeatureType != FeatureType.None
+                    && LicenseSettingManager.GetQueueLicenseFilePath() != null)
+                {
+                    InstallQueueLicense();
+                }
                 var licenseStatus = GetTotalLicenseStatus(out var currentStatus);
                 // Seeded after the processed status was read, so the first load of a licence takes
                 // its start date from the current status.
