@@ -26,14 +26,14 @@ namespace LicenseMgrSharp
         {
             return Task.Run(() =>
             {
+                var licenseStatus = GetTotalLicenseStatus(out var currentStatus);
                 // The recognised licence has lapsed: a queued extension takes its place.
-                if (LicenseSettingManager.GetCurrentSystemStatus().FeatureType == FeatureType.None
-                    && LicenseSettingManager.GetProcessedSystemStatus().FeatureType != FeatureType.None
+                if (licenseStatus.LicenseStatusType == LicenseStatusType.Invalid
                     && LicenseSettingManager.GetQueueLicenseFilePath() != null)
                 {
                     InstallQueueLicense();
+                    licenseStatus = GetTotalLicenseStatus(out currentStatus);
                 }
-                var licenseStatus = GetTotalLicenseStatus(out var currentStatus);
                 // Seeded after the processed status was read, so the first load of a licence takes
                 // its start date from the current status.
                 if (currentStatus.FeatureType != FeatureType.None)
