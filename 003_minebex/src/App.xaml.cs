@@ -1,9 +1,9 @@
 /*
  * Runs the native initialization from init.dll off the UI thread at startup, and closes the app if
  * that call returns false or throws. The status callback is registered first, so statuses reported
- * during initialization also reach OnCallback. For each status it lets only one warning run at a
- * time, shows the mapped message on the UI thread, kills the prediction process under the app's
- * base directory and then shuts down.
+ * during initialization also reach OnCallback. For each error status it lets only one warning run
+ * at a time, shows the mapped message on the UI thread, kills the prediction process under the
+ * app's base directory and then shuts down; other statuses are ignored.
  */
 using System;
 using System.Diagnostics;
@@ -96,6 +96,10 @@ namespace minebex
 
         private static void OnCallback(SystemStatus status)
         {
+            // Only the statuses with a message are errors; the others, such as RUNNING, pass.
+            if (GetStatusMessage(status).Length == 0)
+                return;
+
             // Only one dialog at a time
             if (Interlocked.Exchange(ref s_showing, 1) == 1)
                 return;
@@ -137,10 +141,13 @@ namespace minebex
             for (int i = 0; i < procs.Length; i++)
             {
                 var proc = procs[i];
-                if (proc == null || proc.HasExited) continue;
+                if (proc == null) continue;
 
                 try
                 {
+                    // Inside the try, so the finally also disposes a process that has exited.
+                    if (proc.HasExited) continue;
+
                     string? mainPath;
                     try
                     {
