@@ -1,7 +1,8 @@
 /*
- * The portal's rules that its jobs rest on: the reducer, the port ranges, and what the list and
- * licence view models make of the state.
+ * The portal's rules that its jobs rest on: the reducer, the port ranges, what the list and licence
+ * view models make of the state, and how the core middleware resumes polling after a start.
  */
+using System.Collections.Concurrent;
 using System.Globalization;
 using NorviniaPortal.Actions;
 using NorviniaPortal.Models.Middlewares;
@@ -26,6 +27,51 @@ public class PortalRuleTests
         Assert.Equal(CoreStatus.Operational, Reduce(state, new UpdatedCoreProcessStatusAction { IsRunning = true }).CoreStatus);
         Assert.Equal(CoreStatus.Stopping, Reduce(state, new UpdatedCoreProcessStatusAction { IsRunning = true }, new StopCoreTriggeredAction()).CoreStatus);
         Assert.Equal(CoreStatus.Stopped, Reduce(state, new StartCoreTriggeredAction(), new UpdatedCoreProcessStatusAction { IsRunning = false }).CoreStatus);
+    }
+
+    [Fact]
+    public void CoreStart_ThatFails_ResumesPollingAndEndsTheLoopItCancelled()
+    {
+        var manager = new GatedCoreManager();
+        var store = new Store<State>(Reducer.ReduceState, new State(), new NorviniaCoreMiddleware(manager).NorviniaCoreManageMiddleware);
+
+        manager.Loop.Value = "loaded";
+        store.Dispatch(new MainWindowLoadedAction());
+        Assert.True(manager.FirstPollStarted.Wait(TimeSpan.FromSeconds(10)));
+        // The start fails and polling resumes while the first loop is still inside its poll.
+        manager.Loop.Value = "start";
+        store.Dispatch(new StartCoreTriggeredAction());
+        manager.FirstPollRelease.Set();
+
+        Assert.True(SpinWait.SpinUntil(() => manager.PollsBy("start") >= 3, TimeSpan.FromSeconds(10)));
+        Assert.Equal(1, manager.PollsBy("loaded"));
+    }
+
+    /// <summary>
+    /// Holds the first poll until released, records which loop made each poll, and fails to start.
+    /// </summary>
+    private class GatedCoreManager : INorviniaCoreManager
+    {
+        public readonly AsyncLocal<string> Loop = new();
+        public readonly ManualResetEventSlim FirstPollStarted = new(), FirstPollRelease = new();
+        private readonly ConcurrentQueue<string> _polls = new();
+
+        public int PollsBy(string loop) => _polls.Count(poll => poll == loop);
+
+        public bool IsCoreProcessRunning()
+        {
+            _polls.Enqueue(Loop.Value);
+            if (_polls.Count == 1)
+            {
+                FirstPollStarted.Set();
+                FirstPollRelease.Wait();
+            }
+            return false;
+        }
+
+        public Task StartCoreProcessAsync() => Task.FromException(new InvalidOperationException("core.exe cannot be launched"));
+
+        public Task StopCoreProcessAsync() => Task.CompletedTask;
     }
 
     [Fact]

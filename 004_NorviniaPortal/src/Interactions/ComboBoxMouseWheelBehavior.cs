@@ -71,8 +71,8 @@ public class ComboBoxMouseWheelBehavior : Microsoft.Xaml.Behaviors.Behavior<Comb
         {
             e.Handled = true;
             // Uses the logical parent of the combo box as the target that receives the redirected
-            // wheel event.
-            var parent = (UIElement)((FrameworkElement)comboBox).Parent;
+            // wheel event; without one, as in a template, the wheel event is swallowed.
+            var parent = comboBox.Parent as UIElement;
             // A fresh argument object is needed because the original is already marked handled;
             // copying device, timestamp and delta keeps the scroll amount the same.
             var mouseWheelEvent = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
@@ -80,7 +80,7 @@ public class ComboBoxMouseWheelBehavior : Microsoft.Xaml.Behaviors.Behavior<Comb
                 RoutedEvent = UIElement.MouseWheelEvent,
                 Source = sender,
             };
-            parent.RaiseEvent(mouseWheelEvent);
+            parent?.RaiseEvent(mouseWheelEvent);
         }
     }
 }

@@ -60,16 +60,23 @@ public class TextBoxNumericalWithMinusBehavior : Behavior<TextBox>
 
         if (sender is TextBox txtbox)
         {
-            // Only Shift on its own matches; Shift with a top-row digit would type a symbol, so it
-            // is blocked.
+            // Only Shift on its own matches; Shift with a top-row digit or the main keyboard's
+            // minus key would type a symbol, so it is blocked. That plus key types a plus sign
+            // only with Shift.
             if (Keyboard.Modifiers is ModifierKeys.Shift)
             {
                 switch (e.Key)
                 {
                     case var key when (key >= Key.D0) && (key <= Key.D9):
+                    case Key.OemMinus:
                         e.Handled = true;
                         return;
                 }
+            }
+            else if (e.Key is Key.OemPlus)
+            {
+                e.Handled = true;
+                return;
             }
 
             // The first position allows a sign: with the caret at 0, pressing minus is let

@@ -1,8 +1,8 @@
 /*
  * Stores the server settings as JSON, using default serializer options, in a fixed folder under
- * local application data. Save and backup pass an IOException on to the caller, so FileMiddleware
- * can show a dialog. Other exceptions from those two methods are logged and swallowed. The load
- * methods return null when the file is missing or does not parse.
+ * local application data. Save and backup pass an IOException or UnauthorizedAccessException on to
+ * the caller, so FileMiddleware can show a dialog. Other exceptions from those two methods are
+ * logged and swallowed. The load methods return null when the file is missing or does not parse.
  */
 using System;
 using System.IO;
@@ -26,9 +26,9 @@ namespace NorviniaPortal.Models.Middlewares
         }
         
         /// <summary>
-        /// Only an IOException reaches the caller. UnauthorizedAccessException, which
-        /// WriteStringFile rethrows, and serialization errors are logged here and look like success
-        /// to the caller.
+        /// Only an IOException or UnauthorizedAccessException, which WriteStringFile rethrows,
+        /// reaches the caller. Serialization errors are logged here and look like success to the
+        /// caller.
         /// </summary>
         public void SaveServerConfigToJson(ServerConfig serverConfig)
         {
@@ -36,7 +36,7 @@ namespace NorviniaPortal.Models.Middlewares
             {
                 WriteStringFile(_directoryPath, Path.Combine(_directoryPath, _serverConfigFileName), JsonSerializer.Serialize(serverConfig, _jsonOptions));
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException)
             {
                 Logger.Error(e, $"Save server setting json IO error: {e.Message}");
                 throw;
@@ -58,7 +58,7 @@ namespace NorviniaPortal.Models.Middlewares
             {
                 WriteStringFile(_directoryPath, Path.Combine(_directoryPath, filePath), JsonSerializer.Serialize(serverConfig, _jsonOptions));
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException)
             {
                 Logger.Error(e, $"Backup server setting json IO error: {e.Message}");
                 throw;

@@ -171,14 +171,15 @@ namespace NorviniaPortal.Models.Middlewares
 
             try
             {
-                // Only the two ports and the serial list are written to the main file. Auto-start
-                // and the adapter address are saved as unset, while the dispatch below still
-                // carries the full restored object to the reducers.
+                // The main file gets the same restored values that the dispatch below carries to
+                // the reducers.
                 _fileIO.SaveServerConfigToJson(new ServerConfig
                 {
                     HttpPortNo = serverConfig.HttpPortNo,
                     FreedPortNo = serverConfig.FreedPortNo,
-                    ComPortNoList = serverConfig.ComPortNoList
+                    ComPortNoList = serverConfig.ComPortNoList,
+                    IsAutoStartupEnabled = serverConfig.IsAutoStartupEnabled,
+                    NetworkAdapterMacAddress = serverConfig.NetworkAdapterMacAddress
                 });
             }
             catch (Exception e)

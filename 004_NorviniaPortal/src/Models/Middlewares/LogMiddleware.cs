@@ -31,10 +31,11 @@ public class LogMiddleware
             if (action is MainWindowClosingAction)
             {
                 Logger.Info(action.GetType().Name);
-                // Shutdown happens before the closing action is forwarded, so log calls made while
-                // later middleware and reducers handle it are not written.
+                // Shutdown happens after the closing action is forwarded, so log calls made while
+                // later middleware and reducers handle it are still written.
+                var result = next(action);
                 LoggerManager.FinalizeLogger();
-                return next(action);
+                return result;
             }
 
             return next(action);

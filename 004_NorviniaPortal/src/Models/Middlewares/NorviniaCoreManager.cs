@@ -38,18 +38,19 @@ public class NorviniaCoreManager : INorviniaCoreManager
     }
 
     /// <summary>
-    /// True as soon as one core process runs from this app's folder, compared ignoring case; a
-    /// process whose MainModule cannot be read is logged and counted as not ours.
+    /// True when one core process runs from this app's folder, compared ignoring case; a process
+    /// whose MainModule cannot be read is logged and counted as not ours.
     /// </summary>
     public bool IsCoreProcessRunning()
     {
+        var isRunning = false;
         foreach (var process in Process.GetProcessesByName(_coreName))
         {
             try
             {
-                if (process?.MainModule?.FileName.Equals(_corePath, StringComparison.OrdinalIgnoreCase) == true)
+                if (!isRunning && process?.MainModule?.FileName.Equals(_corePath, StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    return true;
+                    isRunning = true;
                 }
             }
             catch (Exception ex)
@@ -60,7 +61,7 @@ public class NorviniaCoreManager : INorviniaCoreManager
             {
                 try
                 {
-                    // Also runs when the try returns true, because finally executes on return.
+                    // The loop goes on after a match, so every process in the list is disposed.
                     process.Dispose();
                 }
                 catch (Exception ex)
@@ -69,7 +70,7 @@ public class NorviniaCoreManager : INorviniaCoreManager
                 }
             }
         }
-        return false;
+        return isRunning;
     }
 
     /// <summary>

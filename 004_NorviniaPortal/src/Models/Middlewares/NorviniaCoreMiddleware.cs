@@ -4,7 +4,7 @@
  * one-second polling loop on the thread pool that posts an UpdatedCoreProcessStatusAction back to
  * the captured synchronization context. Start, auto-start, stop and window-closing actions each
  * cancel the current loop, await the manager's start or stop call, and then start a fresh loop.
- * The loops share one cancellation source field, which each new loop replaces.
+ * Each new loop puts its own cancellation source in one shared field, which the next cancels.
  */
 using System.Threading;
 
@@ -67,14 +67,22 @@ public class NorviniaCoreMiddleware
     /// <summary>
     /// Runs synchronously up to the first await, so the trigger action reaches the next middleware
     /// before this returns. Polling is cancelled while the process changes state and is restarted
-    /// only after the manager call completes; the restarted loop's task is not awaited.
+    /// only after the manager call completes, or fails and is logged; the restarted loop's task is
+    /// not awaited.
     /// </summary>
     public async Task StartCoreAsync(Dispatcher next, IAction action)
     {
         next(action);
         _corePollingCangelToken.Cancel();
 
-        await _norviniaCoreManager.StartCoreProcessAsync();
+        try
+        {
+            await _norviniaCoreManager.StartCoreProcessAsync();
+        }
+        catch (Exception ex)
+        {
+            LogManager.GetCurrentClassLogger().Error($@"Failed start core. Exception: {ex}");
+        }
         StartCheckCoreProcessPollingAsync(next);
     }
 
@@ -83,7 +91,14 @@ public class NorviniaCoreMiddleware
         next(action);
         _corePollingCangelToken.Cancel();
 
-        await _norviniaCoreManager.StopCoreProcessAsync();
+        try
+        {
+            await _norviniaCoreManager.StopCoreProcessAsync();
+        }
+        catch (Exception ex)
+        {
+            LogManager.GetCurrentClassLogger().Error($@"Failed stop core. Exception: {ex}");
+        }
         StartCheckCoreProcessPollingAsync(next);
     }
 
@@ -126,11 +141,12 @@ public class NorviniaCoreMiddleware
 
     private async Task StartCheckCoreProcessPollingAsync(Dispatcher next)
     {
-        // A new source is created for each loop; the cancelled one is not reused.
-        _corePollingCangelToken = new();
+        // A new source is created for each loop; the cancelled one is not reused. The loop keeps
+        // its own source, so a later loop's replacement of the field does not keep it running.
+        var cancelToken = _corePollingCangelToken = new();
         await Task.Run(async () =>
         {
-            while (!_corePollingCangelToken.IsCancellationRequested)
+            while (!cancelToken.IsCancellationRequested)
             {
                 var isRunning = _norviniaCoreManager.IsCoreProcessRunning();
                 // Post marshals the dispatch onto the captured context, so reducers run there
@@ -140,9 +156,9 @@ public class NorviniaCoreMiddleware
 
                 // Cancelling during this delay throws OperationCanceledException, which ends the
                 // loop and completes the discarded task as cancelled.
-                await Task.Delay(TimeSpan.FromSeconds(1), _corePollingCangelToken.Token);
+                await Task.Delay(TimeSpan.FromSeconds(1), cancelToken.Token);
             }
-        }, _corePollingCangelToken.Token);
+        }, cancelToken.Token);
     }
     #endregion
 }

@@ -1,6 +1,6 @@
 /*
- * Maps true to Visible and false to Hidden, so a hidden element still keeps its layout space,
- * unlike Collapsed.
+ * Maps true to Visible and false, or any value that is not a boolean, to Hidden, so a hidden
+ * element still keeps its layout space, unlike Collapsed.
  */
 using System;
 using System.Globalization;
@@ -15,7 +15,7 @@ namespace NorviniaPortal.Views.Converters
         {
             if (value is not bool val)
             {
-                return false;
+                return Visibility.Hidden;
             }
             return val ? Visibility.Visible : Visibility.Hidden;
         }
