@@ -4,7 +4,8 @@
  * one-second polling loop on the thread pool that posts an UpdatedCoreProcessStatusAction back to
  * the captured synchronization context. Start, auto-start, stop and window-closing actions each
  * cancel the current loop, await the manager's start or stop call, and then start a fresh loop.
- * Each new loop puts its own cancellation source in one shared field, which the next cancels.
+ * Each new loop puts its own cancellation source in one shared field, which the next start or
+ * stop cancels.
  */
 using System.Threading;
 
