@@ -28,7 +28,7 @@ namespace minebex
             = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _predictionName, _predictionFileName);
 
         // Notification
-        private static readonly string _warninHeader = "Warning";
+        private static readonly string _warningHeader = "Warning";
         private static readonly string _gpuWarningMsg = "GPU cannot be used.";
         private static readonly string _predictionMsg = "Prediction is not running";
 
@@ -119,7 +119,7 @@ namespace minebex
             {
                 try
                 {
-                    MessageBox.Show(GetStatusMessage(status), _warninHeader,
+                    MessageBox.Show(GetStatusMessage(status), _warningHeader,
                                     MessageBoxButton.OK, MessageBoxImage.Warning);
 
                     await KillProcessByFullPath(_predictionPath);
