@@ -31,7 +31,7 @@ public class NorviniaCoreMiddleware
     /// Replaced by every new polling loop and cancelled before each start or stop, so only the
     /// newest loop keeps reporting.
     /// </summary>
-    private CancellationTokenSource _corePollingCangelToken = new();
+    private CancellationTokenSource _corePollingCancelToken = new();
 
     public NorviniaCoreMiddleware(INorviniaCoreManager norviniaCoreManager)
     {
@@ -56,7 +56,7 @@ public class NorviniaCoreMiddleware
         // action not listed passes through unchanged.
         return next => action => action switch
         {
-            MainWindowLoadedAction a                         => StartCheckCoreProcessPolling(next, action),
+            MainWindowLoadedAction                           => StartCheckCoreProcessPolling(next, action),
             MainWindowClosingAction                          => StopCoreWindowClosing(next, action),
             StartedAutoStartupAction s                       => StartCore(next, s),
             StartCoreTriggeredAction s                       => StartCore(next, s),
@@ -74,7 +74,7 @@ public class NorviniaCoreMiddleware
     public async Task StartCoreAsync(Dispatcher next, IAction action)
     {
         next(action);
-        _corePollingCangelToken.Cancel();
+        _corePollingCancelToken.Cancel();
 
         try
         {
@@ -90,7 +90,7 @@ public class NorviniaCoreMiddleware
     public async Task StopCoreAsync(Dispatcher next, IAction action)
     {
         next(action);
-        _corePollingCangelToken.Cancel();
+        _corePollingCancelToken.Cancel();
 
         try
         {
@@ -144,7 +144,7 @@ public class NorviniaCoreMiddleware
     {
         // A new source is created for each loop; the cancelled one is not reused. The loop keeps
         // its own source, so a later loop's replacement of the field does not keep it running.
-        var cancelToken = _corePollingCangelToken = new();
+        var cancelToken = _corePollingCancelToken = new();
         await Task.Run(async () =>
         {
             while (!cancelToken.IsCancellationRequested)
