@@ -39,13 +39,13 @@ public class TextBoxNumericalBehavior : Behavior<TextBox>
         // never stack them.
         if (sender is not TextBox txtBox) return;
 
-        ((TextBox)sender).PreviewKeyDown -= OnKeyDown;
-        DataObject.RemovePastingHandler((TextBox)sender, OnPasting);
+        txtBox.PreviewKeyDown -= OnKeyDown;
+        DataObject.RemovePastingHandler(txtBox, OnPasting);
 
         if ((bool)e.NewValue)
         {
-            ((TextBox)sender).PreviewKeyDown += OnKeyDown;
-            DataObject.AddPastingHandler((TextBox)sender, OnPasting);
+            txtBox.PreviewKeyDown += OnKeyDown;
+            DataObject.AddPastingHandler(txtBox, OnPasting);
         }
     }
 
@@ -75,7 +75,7 @@ public class TextBoxNumericalBehavior : Behavior<TextBox>
 
             // Anything not in the allowed list, such as letters, minus, the decimal point or
             // Enter, is marked handled and never reaches the text box.
-            e.Handled = IsNumericInputKey(e.Key) ? false : true;
+            e.Handled = !IsNumericInputKey(e.Key);
         }
     }
 

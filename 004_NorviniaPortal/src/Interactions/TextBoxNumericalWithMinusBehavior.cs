@@ -17,21 +17,21 @@ public class TextBoxNumericalWithMinusBehavior : Behavior<TextBox>
 {
     /// <summary>
     /// The registered name IsNumericWithMinus is what XAML uses, matching the Get and Set accessor
-    /// names even though the field is named IsNumericDependencyProperty.
+    /// names.
     /// </summary>
-    public static readonly DependencyProperty IsNumericDependencyProperty =
+    public static readonly DependencyProperty IsNumericWithMinusDependencyProperty =
         DependencyProperty.RegisterAttached("IsNumericWithMinus", typeof(bool), typeof(TextBoxNumericalWithMinusBehavior), new UIPropertyMetadata(false, IsNumericWithMinusPropertyChanged));
 
     [AttachedPropertyBrowsableForType(typeof(TextBox))]
     public static bool GetIsNumericWithMinus(DependencyObject obj)
     {
-        return (bool)obj.GetValue(IsNumericDependencyProperty);
+        return (bool)obj.GetValue(IsNumericWithMinusDependencyProperty);
     }
 
     [AttachedPropertyBrowsableForType(typeof(TextBox))]
     public static void SetIsNumericWithMinus(DependencyObject obj, bool value)
     {
-        obj.SetValue(IsNumericDependencyProperty, value);
+        obj.SetValue(IsNumericWithMinusDependencyProperty, value);
     }
 
     private static void IsNumericWithMinusPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -39,13 +39,13 @@ public class TextBoxNumericalWithMinusBehavior : Behavior<TextBox>
         // Handlers are removed before they may be added, so toggling never attaches them twice.
         if (sender is not TextBox txtBox) return;
 
-        ((TextBox)sender).PreviewKeyDown -= OnKeyDown;
-        DataObject.RemovePastingHandler((TextBox)sender, OnPasting);
+        txtBox.PreviewKeyDown -= OnKeyDown;
+        DataObject.RemovePastingHandler(txtBox, OnPasting);
 
         if ((bool)e.NewValue)
         {
-            ((TextBox)sender).PreviewKeyDown += OnKeyDown;
-            DataObject.AddPastingHandler((TextBox)sender, OnPasting);
+            txtBox.PreviewKeyDown += OnKeyDown;
+            DataObject.AddPastingHandler(txtBox, OnPasting);
         }
     }
 
