@@ -28,7 +28,7 @@ namespace NorviniaPortal.Models.Reducers
                 CoreStatus = ReduceCoreStatus(state.CoreStatus, action),
                 LicenseStatusType = ReduceLicenseStatusType(state.LicenseStatusType, action),
                 LicenseModelType = ReduceLicenseModelType(state.LicenseModelType, action),
-                FeatureType = ReduceLicenseType(state.FeatureType, action),
+                FeatureType = ReduceFeatureType(state.FeatureType, action),
                 LicenseStartDate = ReduceLicenseStartDate(state.LicenseStartDate, action),
                 LicenseEndDate = ReduceLicenseEndDate(state.LicenseEndDate, action),
                 DoesTrialLicenseInstallSuccess = ReduceDoesTrialLicenseInstallSuccess(state.DoesTrialLicenseInstallSuccess, action),
@@ -76,7 +76,7 @@ namespace NorviniaPortal.Models.Reducers
                 : currentState;
         }
 
-        private static FeatureType ReduceLicenseType(FeatureType currentState, IAction action)
+        private static FeatureType ReduceFeatureType(FeatureType currentState, IAction action)
         {
             return action is LoadLicenseAction loadLicenseAction
                 ? loadLicenseAction.LicenseStatus.FeatureType
@@ -196,8 +196,8 @@ namespace NorviniaPortal.Models.Reducers
 
         private static Dictionary<string, string> ReduceConnectedNetworkAdapterList(Dictionary<string, string> current, IAction action)
         {
-            return action is UpdatedNetworkAdapterListAction updatedNetworkAdapterHealthListAction
-                ? updatedNetworkAdapterHealthListAction.NetworkAdapterList
+            return action is UpdatedNetworkAdapterListAction updatedNetworkAdapterListAction
+                ? updatedNetworkAdapterListAction.NetworkAdapterList
                 : current;
         }
 
