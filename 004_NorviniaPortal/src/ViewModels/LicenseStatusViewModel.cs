@@ -39,7 +39,7 @@ namespace NorviniaPortal.ViewModels
 
             _store
                 .DistinctUntilChanged(state => state.LicenseStatusType)
-                .Subscribe(state => { UpdateLlicenseStatus(state.LicenseStatusType); });
+                .Subscribe(state => { UpdateLicenseStatus(state.LicenseStatusType); });
 
             _store
                 .DistinctUntilChanged(state => state.LicenseModelType)
@@ -115,7 +115,7 @@ namespace NorviniaPortal.ViewModels
             };
         }
 
-        private void UpdateLlicenseStatus(LicenseStatusType statusType)
+        private void UpdateLicenseStatus(LicenseStatusType statusType)
         {
             // Only these three states get text; NotRegistered and any other value show an empty
             // string.

@@ -34,7 +34,7 @@ namespace NorviniaPortal.ViewModels
             _store = store;
             _doesTrialLicenseInstallSuccessUnsubscriber =
                 _store.DistinctUntilChanged(a => a.DoesTrialLicenseInstallSuccess)
-                    .Subscribe(state => DoesCreateSuccessStateChanged(state.DoesTrialLicenseInstallSuccess));
+                    .Subscribe(state => DoesTrialLicenseInstallSuccessChanged(state.DoesTrialLicenseInstallSuccess));
         }
 
         #region Public Events
@@ -93,7 +93,7 @@ namespace NorviniaPortal.ViewModels
             _store.Dispatch(new InstallTrialLicenseTriggeredAction { FeatureType = featureType });
         }
 
-        private void DoesCreateSuccessStateChanged(bool doesTrialLicenseInstallSuccess)
+        private void DoesTrialLicenseInstallSuccessChanged(bool doesTrialLicenseInstallSuccess)
         {
             // DistinctUntilChanged passes the flag only when it changes, so this runs once per
             // false-to-true transition; a false value leaves the dialog open.
