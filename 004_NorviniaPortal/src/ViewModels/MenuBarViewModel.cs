@@ -16,8 +16,6 @@ using NorviniaPortal.Utility;
 using System;
 using NorviniaPortal.Interactions;
 using Prism.Services.Dialogs;
-using System.Windows.Media.TextFormatting;
-using System.Runtime.Intrinsics.X86;
 using System.Reactive.Linq;
 
 namespace NorviniaPortal.ViewModels

@@ -25,7 +25,6 @@ namespace NorviniaPortal.Models.Middlewares
         {
             return next => action =>
             {
-                var currentState = store.GetState();
                 return action switch
                 {
                     StartRoleSettingAppTriggeredAction => StartRoleSettingApp(next, action),

@@ -162,8 +162,7 @@ namespace NorviniaPortal.Models.Middlewares
             {
                 using (var streamReader = new StreamReader(inputPath))
                 {
-                    var result = streamReader.ReadToEnd();
-                    return result;
+                    return streamReader.ReadToEnd();
                 }
             }
             return null;
